@@ -102,6 +102,34 @@ namespace Fentatec{
 			registerMoveableObjects();
 		}
 
+		void registerCameras () {
+			foreach (var camera in camerasForFentatec) {
+				if (camera.fentatecObject != null) {
+					if (camera.fentatecName.Equals("")) {
+						Debug.LogWarning ("The camera: " + camera.fentatecObject + " has no name and can not be sent to fentatec!");
+					} else {
+						FentatecCamera c = camera.fentatecObject.gameObject.AddComponent (typeof(FentatecCamera)) as FentatecCamera;
+						FentatecFramework.initializeCamera (camera.fentatecName, camera.fentatecName, c.moveCamera);
+					}
+				}
+			}
+		}
+
+		void registerBoundingBoxes () {
+			foreach (var boundingBox in boundingBoxObjectsForFentatec) {
+				if (boundingBox.fentatecObject != null) {
+					if (boundingBox.fentatecName.Equals("")) {
+						Debug.LogWarning ("The bounding box: " + boundingBox.fentatecObject + " has no name and can not be sent to fentatec!");
+					} else {
+						// The world-space bounds go as their minimum corner and one edge along each
+						// axis; the box is not moved by the server, so no component is added.
+						Bounds bounds = boundingBox.fentatecObject.bounds;
+						FentatecFramework.initializeBoundingBox (boundingBox.fentatecName, boundingBox.fentatecName, bounds.min, new Vector3 (bounds.size.x, 0, 0), new Vector3 (0, bounds.size.y, 0), new Vector3 (0, 0, bounds.size.z));
+					}
+				}
+			}
+		}
+
 		void registerMoveableObjects () {
 			foreach (var moveableObject in moveableObjectsForFentatec) {
 				if (moveableObject.fentatecObject != null) {

@@ -10,11 +10,11 @@ Mesh unitCube = new Mesh { bounds = new Bounds (new Vector3 (0, 0, 0), new Vecto
 FentatecFramework framework = new GameObject ("Fentatec").AddComponent<FentatecFramework> ();
 Camera camera = new GameObject ("Main Camera").AddComponent<Camera> ();
 GameObject wall = new GameObject ("Wall");
-wall.AddComponent<MeshFilter> ().mesh = unitCube;
+wall.AddComponent<MeshFilter> ().sharedMesh = unitCube;
 wall.transform.position = new Vector3 (0, 1.5f, 5);
 wall.transform.localScale = new Vector3 (10, 3, 0.2f);
 GameObject cube = new GameObject ("Cube");
-cube.AddComponent<MeshFilter> ().mesh = unitCube;
+cube.AddComponent<MeshFilter> ().sharedMesh = unitCube;
 cube.transform.position = new Vector3 (2, 0.5f, 1);
 framework.camerasForFentatec.Add (new FentatecFramework.ObjectForFentatecCamera { fentatecName = "MainCamera", fentatecObject = camera });
 framework.boundingBoxObjectsForFentatec.Add (new FentatecFramework.ObjectForFentatecRenderer { fentatecName = "Wall", fentatecObject = wall.AddComponent<Renderer> () });

@@ -69,7 +69,7 @@ namespace Fentatec{
 
 		/// <summary>
 		/// Holds both connect and disconnect delegates passed to native code, so they stay
-		/// reachable; nothing removes entries, so every Awake adds two more.
+		/// reachable; nothing removes entries, so every Awake that connects adds two more.
 		/// </summary>
 		private static List<ConnectionCallBack> connectCallbackList = new List<ConnectionCallBack>();
 

@@ -9,7 +9,7 @@ namespace Fentatec{
 			// Guards against callbacks arriving outside play mode or after the camera object is
 			// gone.
 			if (Application.isPlaying) {
-				if (gameObject != null) {
+				if (this != null) {
 					Vector3 fv = new Vector3 (fx, fy, fz).normalized;
 					Vector3 uv = new Vector3 (ux, uy, uz).normalized;
 					// The rotation is applied before the position, and the field of view is taken

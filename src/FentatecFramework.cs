@@ -84,11 +84,11 @@ namespace Fentatec{
 				//Sets up the coordinate system that the plugin should recive infomation in.
 				FentatecFramework.initSystem ("x", "z", "y");
 				FentatecIsConnected = true;
+				// Registered with the connection, so a reloaded scene adds no further callbacks.
+				FentatecFramework.setDisconnectCallBack(fentatecDisconnection);
+				FentatecFramework.setConnectCallBack(fentatecConnection);
 			}
 			//After that, the connection is built up, but it is necessary to register the objects as well.
-
-			FentatecFramework.setDisconnectCallBack(fentatecDisconnection);
-			FentatecFramework.setConnectCallBack(fentatecConnection);
 
 		}
 
@@ -151,7 +151,7 @@ namespace Fentatec{
 							// Edge vectors are the local bounds edges mapped to world space, so
 							// they include rotation and scale; a unit cube scaled by 2 gives edges
 							// of length 2.
-							Bounds bounds = meshFilter.mesh.bounds;
+							Bounds bounds = meshFilter.sharedMesh.bounds;
 							var locMin = bounds.min;
 							po = moveableObject.fentatecObject.transform.TransformPoint (locMin);
 							vx = moveableObject.fentatecObject.transform.TransformPoint (locMin + new Vector3 (bounds.size.x, 0, 0)) - po;

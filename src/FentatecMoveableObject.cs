@@ -9,7 +9,7 @@ namespace Fentatec{
 			// Native callbacks can arrive after play stops or the object is destroyed; both checks
 			// stop them from touching the scene.
 			if (Application.isPlaying) {
-				if (gameObject != null) {
+				if (this != null) {
 					Vector3 fv = new Vector3 (fx, fy, fz).normalized;
 					Vector3 uv = new Vector3 (ux, uy, uz).normalized;
 					transform.rotation = Quaternion.LookRotation (fv, uv);

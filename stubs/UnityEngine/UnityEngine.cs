@@ -8,12 +8,33 @@ using N = System.Numerics.Vector3;
 namespace UnityEngine {
 	public class Object {
 		public string name;
+		bool destroyed;
 
 		public override string ToString () => name;
+
+		// The stand-in has no frames, so an object is destroyed at once, with a game object's
+		// components.
+		public static void Destroy (Object obj) {
+			obj.destroyed = true;
+			(obj as GameObject)?.components.ForEach (component => component.destroyed = true);
+		}
+
+		// As in the engine, a destroyed object compares equal to null.
+		public static bool operator == (Object a, Object b) => alive (a) ? ReferenceEquals (a, b) : !alive (b);
+		public static bool operator != (Object a, Object b) => !(a == b);
+		public override bool Equals (object other) => base.Equals (other);
+		public override int GetHashCode () => base.GetHashCode ();
+
+		static bool alive (Object obj) => !ReferenceEquals (obj, null) && !obj.destroyed;
 	}
 
 	public class Component : Object {
-		public GameObject gameObject { get; internal set; }
+		GameObject owner;
+		// As in the engine, a destroyed component can no longer reach its game object.
+		public GameObject gameObject {
+			get => this != null ? owner : throw new InvalidOperationException ("The " + name + " component has been destroyed.");
+			internal set => owner = value;
+		}
 		public Transform transform => gameObject.transform;
 
 		public T GetComponent<T> () where T : Component => gameObject.GetComponent<T> ();
@@ -26,7 +47,7 @@ namespace UnityEngine {
 	}
 
 	public class GameObject : Object {
-		List<Component> components = new List<Component> ();
+		internal List<Component> components = new List<Component> ();
 		public Transform transform { get; }
 		public GameObject gameObject => this;
 		public bool activeSelf { get; private set; } = true;
@@ -79,7 +100,7 @@ namespace UnityEngine {
 	}
 
 	public class MeshFilter : Component {
-		public Mesh mesh;
+		public Mesh sharedMesh;
 	}
 
 	public class Mesh : Object {
@@ -90,7 +111,7 @@ namespace UnityEngine {
 		// The world-space box around the eight corners of the mesh's bounds.
 		public Bounds bounds {
 			get {
-				Bounds local = GetComponent<MeshFilter> ().mesh.bounds;
+				Bounds local = GetComponent<MeshFilter> ().sharedMesh.bounds;
 				N min = new N (float.MaxValue), max = -min;
 				for (int corner = 0; corner < 8; corner++) {
 					N point = transform.TransformPoint (N.Add (local.min, N.Multiply (local.size, new N (corner & 1, corner >> 1 & 1, corner >> 2 & 1))));

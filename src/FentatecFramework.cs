@@ -78,8 +78,8 @@ namespace Fentatec{
 				string callType = "UNITY";
 				// The name is the second-to-last path segment of dataPath; for ".../MyGame/Assets"
 				// this gives "MyGame".
-				var appNameTR = Application.dataPath.Split ('/');
-				var appName = appNameTR [Application.dataPath.Split ('/').Length - 2];
+				var dataPathSegments = Application.dataPath.Split ('/');
+				var appName = dataPathSegments [dataPathSegments.Length - 2];
 				FentatecFramework.connect (callType, appName);
 				//Sets up the coordinate system that the plugin should recive infomation in.
 				FentatecFramework.initSystem ("x", "z", "y");

@@ -15,7 +15,7 @@ namespace Fentatec{
 					transform.rotation = Quaternion.LookRotation (fv, uv);
 					transform.position = new Vector3 (x,y,z);
 					// Only v equal to 1 shows the object; any other value hides it.
-					gameObject.SetActive (v==1?true:false);
+					gameObject.SetActive (v == 1);
 				}
 			}
 		}

@@ -65,7 +65,7 @@ namespace Fentatec{
 		public static extern void addDisconnectionCallBack (ConnectionCallBack onDisconnect);
 
 		[DllImport ("FentatecSocket", EntryPoint = "addConnectionCallBack", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.StdCall)]
-		public static extern void addConnectionCallBack (ConnectionCallBack onDisconnect);
+		public static extern void addConnectionCallBack (ConnectionCallBack onConnect);
 
 		/// <summary>
 		/// Holds both connect and disconnect delegates passed to native code, so they stay
@@ -114,8 +114,8 @@ namespace Fentatec{
 			addDisconnectionCallBack(d);
 		}
 
-		public static void setConnectCallBack (ConnectionCallBack onDisconnect) {
-			ConnectionCallBack d = new ConnectionCallBack (onDisconnect);
+		public static void setConnectCallBack (ConnectionCallBack onConnect) {
+			ConnectionCallBack d = new ConnectionCallBack (onConnect);
 			connectCallbackList.Add (d);
 			addConnectionCallBack(d);
 		}
